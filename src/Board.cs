@@ -90,8 +90,7 @@ public class Board : MonoBehaviour
     }
 
     /// <summary>
-    /// The relative moves add to (0,-4), so the board does not return to its start; resetPosition
-    /// restores it.
+    /// The relative moves add to (0,0), so the board ends where it started after 32.4 s.
     /// </summary>
     public void move3(Sequence seq)
     {

@@ -43,17 +43,16 @@ public static class Config
     }
 
     /// <summary>
-    /// Expects "(x, y, z)" or "x,y,z". Parsing uses the current culture, so a comma-decimal locale
-    /// breaks it.
+    /// Expects "(x, y, z)" or "x,y,z".
     /// </summary>
     public static Vector3 parseStringToVector3(string s)
     {
         s = s.Replace("(", string.Empty).Replace(")", string.Empty).Replace(" ", string.Empty);
         string[] mas = s.Split(new char[] { ',' });
         Vector3 v3 = new Vector3(
-            float.Parse(mas[0]),
-            float.Parse(mas[1]),
-            float.Parse(mas[2]));
+            float.Parse(mas[0], System.Globalization.CultureInfo.InvariantCulture),
+            float.Parse(mas[1], System.Globalization.CultureInfo.InvariantCulture),
+            float.Parse(mas[2], System.Globalization.CultureInfo.InvariantCulture));
         return v3;
     }
 }
