@@ -1,0 +1,6 @@
+// The indexes of AdsManager.disabledScenes.
+public enum AdsType
+{
+    banner = 0,
+    interstitial = 1
+}

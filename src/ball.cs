@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// Marks the ball for the sensors.
+public class ball : MonoBehaviour
+{
+}
