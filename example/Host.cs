@@ -53,7 +53,7 @@ public static class Host
     public static void Command(string line)
     {
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        try
+        Frames.Guard(() =>
         {
             switch (words.FirstOrDefault())
             {
@@ -84,12 +84,7 @@ public static class Host
                     Console.WriteLine("commands: wait S, click METHOD [ARG], pass N, look");
                     break;
             }
-        }
-        catch (Exception e)
-        {
-            if (e is TargetInvocationException) e = e.InnerException;
-            Console.WriteLine(e.GetType().Name + ": " + e.Message);
-        }
+        });
     }
 
     static T[] Find<T>() => GameObject.all.SelectMany(go => go.components.OfType<T>()).ToArray();

@@ -231,7 +231,8 @@ namespace UnityEngine
 
         internal static void Next(Action action) => next.Add(action);
 
-        internal static void Guard(Action action)
+        // Logs an exception as Unity's console does, and goes on.
+        public static void Guard(Action action)
         {
             try
             {
