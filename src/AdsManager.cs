@@ -164,7 +164,7 @@ public class AdsManager : MonoBehaviour, IInterstitialAdListener, IBannerAdListe
         {
             ShowInterstitial2();
         }
-        if (enabled_appodeal_interstitial == true && flag2 == 0)
+        if ((enabled_appodeal_interstitial == true || enabled_appodeal_video == true) && flag2 == 0)
         {
             Debug.Log("show appodeal interstitial");
             // Random.Range with int arguments excludes the upper bound, so flag is 0 or 1.
@@ -298,7 +298,7 @@ public class AdsManager : MonoBehaviour, IInterstitialAdListener, IBannerAdListe
                 Debug.Log("Show appodeal video");
                 enabled_appodeal_video = true;
                 Appodeal.initialize(appKey, Appodeal.NON_SKIPPABLE_VIDEO);
-                Appodeal.setSkippableVideoCallbacks(this);
+                Appodeal.setNonSkippableVideoCallbacks(this);
             }
         }
     }

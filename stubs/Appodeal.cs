@@ -33,7 +33,7 @@ namespace AppodealAds.Unity.Api
 
         public static void setBannerCallbacks(IBannerAdListener listener) => Loaded(BANNER_BOTTOM, listener.onBannerLoaded);
         public static void setInterstitialCallbacks(IInterstitialAdListener listener) => Loaded(INTERSTITIAL, listener.onInterstitialLoaded);
-        public static void setSkippableVideoCallbacks(ISkippableVideoAdListener listener) => Loaded(SKIPPABLE_VIDEO, listener.onSkippableVideoLoaded);
+        public static void setNonSkippableVideoCallbacks(INonSkippableVideoAdListener listener) => Loaded(NON_SKIPPABLE_VIDEO, listener.onNonSkippableVideoLoaded);
 
         public static void requestAndroidMPermissions(IPermissionGrantedListener listener)
         {

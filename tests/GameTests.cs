@@ -139,6 +139,16 @@ public class GameTests
     }
 
     [Fact]
+    public void AppodealVideo_ShowsWithItsInterstitialOff()
+    {
+        Start(Ads().Replace("\"mixFullAds\": true", "\"mixFullAds\": false").Replace("\"interstitial\": true, \"video\"", "\"interstitial\": false, \"video\""));
+        output.GetStringBuilder().Clear();
+        Host.Command("click showInterstitial");
+        Assert.Equal(1, Count("Appodeal shows non-skippable video"));
+        Assert.Equal(0, Count("Appodeal shows interstitial"));
+    }
+
+    [Fact]
     public void Menu_ShowsAndSwitchesTheSavedSoundState()
     {
         Start(null);
