@@ -21,8 +21,8 @@ public class AdsManager : MonoBehaviour, IInterstitialAdListener, IBannerAdListe
     public BannerView bannerView;
 
     private InterstitialAd interstitial;
-    private AdRequest adr;
-    private AdRequest adrb;
+    private AdRequest interstitialRequest;
+    private AdRequest bannerRequest;
     private bool loaded_admob_banner  = false;
     private bool loaded_admob_interstitial = false;
     private bool fail_banner = false;
@@ -34,7 +34,7 @@ public class AdsManager : MonoBehaviour, IInterstitialAdListener, IBannerAdListe
     /// One-shot flag shared by the AdMob and Appodeal load callbacks: whichever full-screen ad
     /// loads first is shown once at startup.
     /// </summary>
-    private bool showAdmobInterstitialOnLoad = true;
+    private bool showFullScreenAdOnLoad = true;
 
     private bool enabled_admob_banner = false;
     private bool enabled_admob_interstitial = false;
@@ -99,7 +99,7 @@ public class AdsManager : MonoBehaviour, IInterstitialAdListener, IBannerAdListe
             {
                 // The AdMob banner is only loaded here, per scene; showBanner only toggles a view
                 // that already exists.
-                bannerView.LoadAd(adrb);
+                bannerView.LoadAd(bannerRequest);
             }
             if (enabled_appodeal_banner == true)
             {
@@ -152,29 +152,29 @@ public class AdsManager : MonoBehaviour, IInterstitialAdListener, IBannerAdListe
         // adCounter is read from PlayerPrefs, starting at 1, and stored plus one at the end, so
         // the count survives restarts. With adDelitel 2, calls 2, 4, 6 pass; a divisor of 0 throws
         // here before the -1 check is reached.
-        int flag2 = (adCounter % adDelitel);
+        int remainder = (adCounter % adDelitel);
         // A remote "adCounter" of -1 makes every call pass; the modulo above is computed first,
         // and -1 leaves it at 0, so it cannot throw.
         if (adDelitel == -1)
         {
-            flag2 = 0;
+            remainder = 0;
         }
-        Debug.Log("flag2: " + flag2);
-        if (enabled_admob_interstitial == true && interstitial != null && flag2 == 0)
+        Debug.Log("remainder: " + remainder);
+        if (enabled_admob_interstitial == true && interstitial != null && remainder == 0)
         {
-            ShowInterstitial2();
+            ShowAdmobInterstitial();
         }
-        if ((enabled_appodeal_interstitial == true || enabled_appodeal_video == true) && flag2 == 0)
+        if ((enabled_appodeal_interstitial == true || enabled_appodeal_video == true) && remainder == 0)
         {
             Debug.Log("show appodeal interstitial");
-            // Random.Range with int arguments excludes the upper bound, so flag is 0 or 1.
-            int flag = Random.Range(0, 2);
-            Debug.Log("flag: " + flag);
+            // Random.Range with int arguments excludes the upper bound, so coin is 0 or 1.
+            int coin = Random.Range(0, 2);
+            Debug.Log("coin: " + coin);
             if (enabled_appodeal_interstitial == true)
             {
                 // With mixing off, both the Appodeal interstitial and the video are shown when
                 // both are enabled. With mixing on, the coin flip picks exactly one of them.
-                if (mixAppodealFullAds == false || (mixAppodealFullAds == true && flag == 0))
+                if (mixAppodealFullAds == false || (mixAppodealFullAds == true && coin == 0))
                 {
                     Debug.Log("show Appodeal.INTERSTITIAL");
                     Appodeal.show(Appodeal.INTERSTITIAL);
@@ -182,7 +182,7 @@ public class AdsManager : MonoBehaviour, IInterstitialAdListener, IBannerAdListe
             }
             if (enabled_appodeal_video == true)
             {
-                if (mixAppodealFullAds == false || (mixAppodealFullAds == true && flag == 1))
+                if (mixAppodealFullAds == false || (mixAppodealFullAds == true && coin == 1))
                 {
                     Debug.Log("show Appodeal.NON_SKIPPABLE_VIDEO");
                     Appodeal.show(Appodeal.NON_SKIPPABLE_VIDEO);
@@ -306,29 +306,27 @@ public class AdsManager : MonoBehaviour, IInterstitialAdListener, IBannerAdListe
     private void RequestBanner()
     {
         Debug.Log("call RequestBanner");
-        string adUnitId = adMobID1;
-        Debug.Log("adUnitId: " + adUnitId);
-        bannerView = new BannerView(adUnitId, AdSize.SmartBanner, AdPosition.Bottom);
+        Debug.Log("adUnitId: " + adMobID1);
+        bannerView = new BannerView(adMobID1, AdSize.SmartBanner, AdPosition.Bottom);
         bannerView.OnAdLoaded += HandleAdLoaded;
         bannerView.OnAdFailedToLoad += HandleAdFailedToLoad;
         bannerView.OnAdOpening += HandleAdOpened;
         bannerView.OnAdClosed += HandleAdClosed;
         bannerView.OnAdLeavingApplication += HandleAdLeftApplication;
-        adrb = createAdRequest("banner");
+        bannerRequest = createAdRequest("banner");
     }
 
     private void RequestInterstitial()
     {
         Debug.Log("call RequestInterstitial");
-        string adUnitId = adMobID2;
-        Debug.Log("adUnitId:" + adUnitId);
-        this.interstitial = new InterstitialAd(adUnitId);
+        Debug.Log("adUnitId:" + adMobID2);
+        this.interstitial = new InterstitialAd(adMobID2);
         this.interstitial.OnAdLoaded += HandleInterstitialLoaded;
         this.interstitial.OnAdFailedToLoad += HandleInterstitialFailedToLoad;
         this.interstitial.OnAdOpening += HandleInterstitialOpened;
         this.interstitial.OnAdClosed += HandleInterstitialClosed;
-        adr = createAdRequest("interstitial");
-        this.interstitial.LoadAd(adr);
+        interstitialRequest = createAdRequest("interstitial");
+        this.interstitial.LoadAd(interstitialRequest);
     }
 
     private AdRequest createAdRequest(string type)
@@ -336,18 +334,18 @@ public class AdsManager : MonoBehaviour, IInterstitialAdListener, IBannerAdListe
         Debug.Log("call createAdRequest: " + type);
         // "SIMULATOR" is always added as a test device, and the configured ID only when one is
         // set.
-        AdRequest.Builder ad = new AdRequest.Builder().AddTestDevice("SIMULATOR");
+        AdRequest.Builder builder = new AdRequest.Builder().AddTestDevice("SIMULATOR");
         if (testDeviceID != string.Empty)
         {
-            ad.AddTestDevice(testDeviceID);
+            builder.AddTestDevice(testDeviceID);
         }
-        ad.TagForChildDirectedTreatment(tagForChildrenUse);
-        return ad.Build();
+        builder.TagForChildDirectedTreatment(tagForChildrenUse);
+        return builder.Build();
     }
 
-    private void ShowInterstitial2()
+    private void ShowAdmobInterstitial()
     {
-        Debug.Log("call admob ShowInterstitial2");
+        Debug.Log("call ShowAdmobInterstitial");
         Debug.Log("interstitial: " + interstitial);
         // A failed load leaves the ad unloaded, so nothing is shown until the next request
         // succeeds.
@@ -387,16 +385,16 @@ public class AdsManager : MonoBehaviour, IInterstitialAdListener, IBannerAdListe
     public string getConnectionType()
     {
         // Returns an empty string when there is no network.
-        string flag = string.Empty;
+        string connectionType = string.Empty;
         if (Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork)
         {
-            flag = "cdn";
+            connectionType = "cdn";
         }
         if (Application.internetReachability == NetworkReachability.ReachableViaLocalAreaNetwork)
         {
-            flag = "wifi";
+            connectionType = "wifi";
         }
-        return flag;
+        return connectionType;
     }
 
     #region Appodeal callbacks
@@ -424,10 +422,10 @@ public class AdsManager : MonoBehaviour, IInterstitialAdListener, IBannerAdListe
     public void onInterstitialLoaded()
     {
         Debug.Log("Appodeal Interstitial loaded");
-        if (showAdmobInterstitialOnLoad == true)
+        if (showFullScreenAdOnLoad == true)
         {
             Appodeal.show(Appodeal.INTERSTITIAL);
-            showAdmobInterstitialOnLoad = false;
+            showFullScreenAdOnLoad = false;
         }
     }
 
@@ -455,10 +453,10 @@ public class AdsManager : MonoBehaviour, IInterstitialAdListener, IBannerAdListe
     public void onSkippableVideoLoaded()
     {
         Debug.Log("Appodeal Video loaded");
-        if (showAdmobInterstitialOnLoad == true)
+        if (showFullScreenAdOnLoad == true)
         {
             Appodeal.show(Appodeal.SKIPPABLE_VIDEO);
-            showAdmobInterstitialOnLoad = false;
+            showFullScreenAdOnLoad = false;
         }
     }
 
@@ -542,10 +540,10 @@ public class AdsManager : MonoBehaviour, IInterstitialAdListener, IBannerAdListe
     {
         Debug.Log("admob HandleInterstitialLoaded");
         loaded_admob_interstitial = true;
-        if (showAdmobInterstitialOnLoad == true)
+        if (showFullScreenAdOnLoad == true)
         {
-            ShowInterstitial2();
-            showAdmobInterstitialOnLoad = false;
+            ShowAdmobInterstitial();
+            showFullScreenAdOnLoad = false;
         }
     }
 
