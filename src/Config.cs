@@ -8,21 +8,18 @@ public static class Config
     public static JSONObject loadCfgFile(string cfgName)
     {
         Debug.Log("call loadCfgFile: " + cfgName);
-        JSONObject loadCfg = null;
         // A missing or empty name, or a missing resource, gives an empty JSON object, so later
         // lookups get null fields.
         string txt = "{}";
         if (cfgName != null && cfgName != string.Empty)
         {
-            object obj = Resources.Load(cfgName, typeof(TextAsset));
-            TextAsset txt1 = (TextAsset)obj;
-            if (txt1 != null)
+            TextAsset asset = (TextAsset)Resources.Load(cfgName, typeof(TextAsset));
+            if (asset != null)
             {
-                txt = txt1.text;
+                txt = asset.text;
             }
         }
-        loadCfg = new JSONObject(txt);
-        return loadCfg;
+        return new JSONObject(txt);
     }
 
     public static void load()
@@ -49,10 +46,9 @@ public static class Config
     {
         s = s.Replace("(", string.Empty).Replace(")", string.Empty).Replace(" ", string.Empty);
         string[] mas = s.Split(new char[] { ',' });
-        Vector3 v3 = new Vector3(
+        return new Vector3(
             float.Parse(mas[0], System.Globalization.CultureInfo.InvariantCulture),
             float.Parse(mas[1], System.Globalization.CultureInfo.InvariantCulture),
             float.Parse(mas[2], System.Globalization.CultureInfo.InvariantCulture));
-        return v3;
     }
 }

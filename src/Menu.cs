@@ -14,7 +14,7 @@ public class Menu : SceneScript
     {
         // Resets mode to 0 while in the menu; the game scene reads 1 to 3 from the button chosen.
         PlayerPrefs.SetInt("mode", 0);
-        asrc = GetComponent<AudioSource>() as AudioSource;
+        asrc = GetComponent<AudioSource>();
         showSoundState();
 
         // Ad calls are wrapped so that a missing Splash instance or ads manager, for example when
